@@ -2,7 +2,7 @@ namespace DRABETRO.PorcOcupacion.Rn
 {
     using DRABETRO.PorcOcupacion.Data;
     using DRABETRO.PorcOcupacion.Comunes;
-    using DRABETRO.PorcOcupacion.Comunes.MensajesGrles;
+    using static DRABETRO.PorcOcupacion.Comunes.MensajesGrles;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using System;
     using System.Collections.Generic;
