@@ -362,7 +362,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                                 censoCamasMaestro.fechaCenso = Convert.ToDateTime(dataReader["FechaCenso"]);
                                 censoCamasMaestro.quienReporta = dataReader["QuienReporta"].ToString();
                                 censoCamasMaestro.camillasRetenidas = (int)dataReader["camillasRetenidas"];
-                                censoCamasMaestro.camillasAislamiento = (int)dataReader["camillasRetenidas"];
+                                censoCamasMaestro.camillasAislamiento = (int)dataReader["CamillasAislamiento"];
                                 censoCamasMaestro.camasAisladasPediatria = (int)dataReader["AislaPediatria"];
                                 censoCamasMaestro.camasAisladasAdultos = (int)dataReader["AislaAdultos"];
                                 censoCamasMaestro.ventiHab = (short)dataReader["VentiHab"];
