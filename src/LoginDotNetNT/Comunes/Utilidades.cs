@@ -278,7 +278,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
 
                 foreach (string ruta in Directory.GetFiles(HttpContext.Current.Server.MapPath("~/EmailTemplate")))
                 {
-                    var imagen = ruta.Split('.').GetValue(0).ToString().Split('-');
+                    var imagen = Path.GetFileName(ruta).Split('.').GetValue(0).ToString().Split('-');
                     if (imagen.Length > 1 && IsNumeric(imagen[1]))
                     {
                         var imagenLinked = new LinkedResource(ruta, "image/jpeg");
