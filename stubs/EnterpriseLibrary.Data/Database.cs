@@ -1,6 +1,6 @@
-// Stand-in for the Enterprise Library Data block (Microsoft.Practices.EnterpriseLibrary.Data), written from its
-// callers in this project: stored procedure commands run through the ADO.NET provider of the connection string.
-// Inside a TransactionScope every command of the same transaction shares one connection, enlisted in it.
+// Sustituto del bloque de datos de Enterprise Library (Microsoft.Practices.EnterpriseLibrary.Data), escrito desde sus
+// llamadas en este proyecto: los procedimientos almacenados corren por el proveedor ADO.NET de la cadena de conexión.
+// Dentro de un TransactionScope, los comandos de una misma transacción comparten una conexión inscrita en ella.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -86,7 +86,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         }
 
         /// <summary>
-        /// Gives the command a connection: its own, or the one of the ambient transaction. True when it is its own.
+        /// Da al comando una conexión: la suya, o la de la transacción en curso. Verdadero cuando es la suya.
         /// </summary>
         private bool Connect(DbCommand command)
         {

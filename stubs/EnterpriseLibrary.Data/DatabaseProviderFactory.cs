@@ -1,6 +1,6 @@
-// Stand-in for the Enterprise Library Data block (Microsoft.Practices.EnterpriseLibrary.Data), written from its
-// callers in this project: it creates a Database from a connection string of the application's config and hands
-// all the work on to the ADO.NET provider that the connection string names.
+// Sustituto del bloque de datos de Enterprise Library (Microsoft.Practices.EnterpriseLibrary.Data), escrito desde sus
+// llamadas en este proyecto: crea la Database de una cadena de conexión de la configuración de la aplicación y entrega
+// todo el trabajo al proveedor ADO.NET que esa cadena nombra.
 using System.Configuration;
 using System.Data.Common;
 
