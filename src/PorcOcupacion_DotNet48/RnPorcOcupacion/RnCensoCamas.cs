@@ -61,7 +61,7 @@ namespace DRABETRO.PorcOcupacion.Rn
 
                 // Validar grupos de cama repetidos
                 var queryGrupoRepetido = censoCamas.censoCamasDetalle.GroupBy(gc => gc.idGrupoCama)
-                                                                     .Select(gc => new b<int, int>(gc.Key, gc.Count()))
+                                                                     .Select(gc => new { Code = gc.Key, Count = gc.Count() })
                                                                      .Where(x => x.Count > 1);
 
                 if (queryGrupoRepetido != null && queryGrupoRepetido.Count() > 0)
@@ -79,7 +79,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                 }
 
                 // Validar camas disponibles del grupo
-                var queryCamaSinDispo = censoCamas.censoCamasDetalle.Select(gc => new c<int, decimal>(gc.idGrupoCama, gc.camasDisponibles))
+                var queryCamaSinDispo = censoCamas.censoCamasDetalle.Select(gc => new { Code = gc.idGrupoCama, DispZero = gc.camasDisponibles })
                                                                     .Where(x => x.DispZero == 0);
 
                 if (queryCamaSinDispo != null && queryCamaSinDispo.Count() > 0)
