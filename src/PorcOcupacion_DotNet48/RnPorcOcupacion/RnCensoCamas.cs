@@ -19,7 +19,6 @@ namespace DRABETRO.PorcOcupacion.Rn
         private Int16 codApp = 723;
 
         private static DatabaseProviderFactory factory = new DatabaseProviderFactory();
-        private string destinatariosCodArea = string.Empty;
 
         public dataResponseCensoCamas InsertarCensoCamas(dataCensoCamasMaestro censoCamas, string userApp)
         {
@@ -452,7 +451,6 @@ namespace DRABETRO.PorcOcupacion.Rn
         {
             MensajesRetornar mensaje = new MensajesRetornar(0, "", new object(), "", "");
             IList<dataCensoCamasUCI> listaDataCensoCamasUCI = new List<dataCensoCamasUCI>();
-            dataResponseCensoCamas response = new dataResponseCensoCamas();
 
             try
             {
@@ -531,7 +529,6 @@ namespace DRABETRO.PorcOcupacion.Rn
         {
             MensajesRetornar mensaje = new MensajesRetornar(0, "", new object(), "", "");
             IList<dataCensoCamasUCI> listaDataCensoCamasUCI = new List<dataCensoCamasUCI>();
-            dataResponseCensoCamas response = new dataResponseCensoCamas();
 
             try
             {
@@ -609,9 +606,7 @@ namespace DRABETRO.PorcOcupacion.Rn
 
         public MensajesRetornar ConsultarCamasUciCtrl_DB_DUES(string userApp)
         {
-            MensajesRetornar mensaje = new MensajesRetornar(0, "", new object(), "", "");
             IList<dataCensoCamasUCI> listaDataCensoCamasUCI = new List<dataCensoCamasUCI>();
-            DataTable dataSet = new DataTable();
 
             try
             {
@@ -677,9 +672,7 @@ namespace DRABETRO.PorcOcupacion.Rn
 
         public MensajesRetornar ConsultarCamasUciGrl_DB_DUES(string userApp)
         {
-            MensajesRetornar mensaje = new MensajesRetornar(0, "", new object(), "", "");
             IList<dataCensoCamasUCI> listaDataCensoCamasUCI = new List<dataCensoCamasUCI>();
-            DataTable dataSet = new DataTable();
 
             try
             {
