@@ -15,7 +15,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception Exc)
             {
-                throw new Exception("Error al serializar: " + (Exc.Message));
+                throw new Exception("Error al serializar: " + Exc.Message);
             }
         }
 
@@ -27,11 +27,11 @@ namespace DRABETRO.PorcOcupacion.Comunes
             try
             {
                 ObjectStateFormatter Aux = new ObjectStateFormatter();
-                return (Aux.Deserialize(Cadena)).ToString();
+                return Aux.Deserialize(Cadena).ToString();
             }
             catch (Exception Exc)
             {
-                throw new Exception("Error al deserializar: " + (Exc.Message).ToString());
+                throw new Exception("Error al deserializar: " + Exc.Message);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
 
         public static string ElimRetCarroLinea(string Cadena)
         {
-            string CadNueva = (Cadena.Replace("\r\n", "<BR>").ToString());
+            string CadNueva = Cadena.Replace("\r\n", "<BR>");
 
             return CadNueva;
         }
@@ -114,7 +114,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception Exc)
             {
-                throw new Exception("Error en: " + (System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + Exc.Message).ToString());
+                throw new Exception("Error en: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + Exc.Message);
             }
 
         }
@@ -145,7 +145,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception ex)
             {
-                throw new Exception("Error en Utilidades." + (System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message).ToString());
+                throw new Exception("Error en Utilidades." + System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
             }
         }
 
@@ -171,7 +171,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception ex)
             {
-                throw new Exception("Error en Utilidades." + (System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message).ToString());
+                throw new Exception("Error en Utilidades." + System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
             }
         }
 
@@ -196,7 +196,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception ex)
             {
-                throw new Exception("Error en Utilidades." + (System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message).ToString());
+                throw new Exception("Error en Utilidades." + System.Reflection.MethodBase.GetCurrentMethod().Name + ": " + ex.Message);
             }
         }
 
@@ -214,7 +214,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             }
             catch (Exception ex)
             {
-                throw new Exception("Error en: " + (System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + ex.Message).ToString());
+                throw new Exception("Error en: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + ex.Message);
             }
         }
 
@@ -237,7 +237,7 @@ namespace DRABETRO.PorcOcupacion.Comunes
             {
                 string CadParVr = "Parámetros: user=" + user;
                 sqlInzSMSInsErrorBitacora(ref _DB, System.Reflection.MethodBase.GetCurrentMethod().Name, ex.Message, CadParVr, 0);
-                throw new Exception("Error en: " + (System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + ex.Message).ToString());
+                throw new Exception("Error en: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + ex.Message);
             }
         }
 
@@ -331,9 +331,8 @@ namespace DRABETRO.PorcOcupacion.Comunes
                         return ex.Split(':').GetValue(1).ToString();
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string.Concat("Error en: Utilidades.", System.Reflection.MethodBase.GetCurrentMethod().Name, " - ", exc.Message).ToString();
                 return ex;
             }
         }
