@@ -28,30 +28,30 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 if (!this.ValidarCodHabilitacion(censoCamas.codHabilitacion))
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"Código de habilitación: {censoCamas.codHabilitacion} de la IPS no es válido, por favor verifique."
                     });
                 }
 
                 if (Enum.GetValues(typeof(Turnos)).Cast<Turnos>().Where(x => (byte)x == censoCamas.idTurno).Count() == 0)
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"Código de turno: {censoCamas.idTurno} no es válido, por favor verifique."
                     });
                 }
 
                 if (censoCamas.censoCamasDetalle?.Count == 0)
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"No existen datos del detalle del censo, por favor verifique."
                     });
 
@@ -65,13 +65,13 @@ namespace DRABETRO.PorcOcupacion.Rn
 
                 if (queryGrupoRepetido != null && queryGrupoRepetido.Count() > 0)
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
 
                     foreach (var _grupo in queryGrupoRepetido)
                     {
                         response.messageContent.Add(new dataMessageContent()
                         {
-                            transCode = -1,
+                            transCode = (short)Transacciones.ErrorTransaccion,
                             transDescription = $"Código de grupo de cama: {_grupo.Code} repetido {_grupo.Count} veces, por favor verifique."
                         });
                     }
@@ -83,13 +83,13 @@ namespace DRABETRO.PorcOcupacion.Rn
 
                 if (queryCamaSinDispo != null && queryCamaSinDispo.Count() > 0)
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
 
                     foreach (var _grupo in queryCamaSinDispo)
                     {
                         response.messageContent.Add(new dataMessageContent()
                         {
-                            transCode = -1,
+                            transCode = (short)Transacciones.ErrorTransaccion,
                             transDescription = $"Código de grupo de cama: {_grupo.Code} con camas disponibles {_grupo.DispZero}, por favor verifique."
                         });
                     }
@@ -100,10 +100,10 @@ namespace DRABETRO.PorcOcupacion.Rn
                 {
                     if (!this.ValidarGrupoCama(censo.idGrupoCama))
                     {
-                        response.statusCode = -1;
+                        response.statusCode = (short)Transacciones.ErrorTransaccion;
                         response.messageContent.Add(new dataMessageContent()
                         {
-                            transCode = -1,
+                            transCode = (short)Transacciones.ErrorTransaccion,
                             transDescription = $"Código de grupo de cama: {censo.idGrupoCama} no es válido o no está activo, por favor verifique."
                         });
                     }
@@ -114,10 +114,10 @@ namespace DRABETRO.PorcOcupacion.Rn
 
                 if (respuesta.Length > 0)
                 {
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"Los siguientes grupos de camas no cumplen las RN de Provisión de Ss - DRABETRO:{Environment.NewLine}{respuesta}"
                     });
                 }
@@ -142,10 +142,10 @@ namespace DRABETRO.PorcOcupacion.Rn
                     mensaje = ex.Message;
                 }
 
-                response.statusCode = -1;
+                response.statusCode = (short)Transacciones.ErrorTransaccion;
                 response.messageContent.Add(new dataMessageContent()
                 {
-                    transCode = -1,
+                    transCode = (short)Transacciones.ErrorTransaccion,
                     transDescription = $"{Utilidades.LimpiaMensajeError(e.Message)}"
                 });
             }
@@ -291,10 +291,10 @@ namespace DRABETRO.PorcOcupacion.Rn
 
                         transScope.Complete();
 
-                        response.statusCode = 2;
+                        response.statusCode = (short)Transacciones.InsExitosa;
                         response.messageContent.Add(new dataMessageContent()
                         {
-                            transCode = 2,
+                            transCode = (short)Transacciones.InsExitosa,
                             transDescription = $"Código de censo: {idCensoMaestro}, registrado exitosamente."
                         });
                     }
@@ -303,10 +303,10 @@ namespace DRABETRO.PorcOcupacion.Rn
                 {
                     Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, "No existen detalles del censo para procesar", Newtonsoft.Json.JsonConvert.SerializeObject(censoCamas, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"No existen datos de detalle del censo para procesar, por favor verifique."
                     });
                 }
@@ -317,10 +317,10 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(censoCamas, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                response.statusCode = -1;
+                response.statusCode = (short)Transacciones.ErrorTransaccion;
                 response.messageContent.Add(new dataMessageContent()
                 {
-                    transCode = -1,
+                    transCode = (short)Transacciones.ErrorTransaccion,
                     transDescription = $"Error en la transacción: {Utilidades.LimpiaMensajeError(exObj.Message)}, por favor verifique."
                 });
 
@@ -404,10 +404,10 @@ namespace DRABETRO.PorcOcupacion.Rn
                         }
                     }
 
-                    response.statusCode = censoCamasMaestro.idCensoMaestro > 0 ? (short)1 : (short)0;
+                    response.statusCode = censoCamasMaestro.idCensoMaestro > 0 ? (short)Transacciones.ConsExitosa : (short)Transacciones.Vacio;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = censoCamasMaestro.idCensoMaestro > 0 ? (short)1 : (short)0,
+                        transCode = censoCamasMaestro.idCensoMaestro > 0 ? (short)Transacciones.ConsExitosa : (short)Transacciones.Vacio,
                         transDescription = censoCamasMaestro.idCensoMaestro > 0 ? Newtonsoft.Json.JsonConvert.SerializeObject(censoCamasMaestro, Newtonsoft.Json.Formatting.None) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                     });
                 }
@@ -415,10 +415,10 @@ namespace DRABETRO.PorcOcupacion.Rn
                 {
                     Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, "No existen parámetros para realizar la consulta", Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                    response.statusCode = -1;
+                    response.statusCode = (short)Transacciones.ErrorTransaccion;
                     response.messageContent.Add(new dataMessageContent()
                     {
-                        transCode = -1,
+                        transCode = (short)Transacciones.ErrorTransaccion,
                         transDescription = $"No existen parámetros para realizar la consulta, por favor verifique."
                     });
                 }
@@ -429,10 +429,10 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                response.statusCode = -1;
+                response.statusCode = (short)Transacciones.ErrorTransaccion;
                 response.messageContent.Add(new dataMessageContent()
                 {
-                    transCode = -1,
+                    transCode = (short)Transacciones.ErrorTransaccion,
                     transDescription = $"Error en la transacción: {Utilidades.LimpiaMensajeError(exObj.Message)}, por favor verifique."
                 });
 
@@ -487,7 +487,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                             }
                         }
 
-                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? 1 : listaDataCensoCamasUCI.Count
+                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
                                                        , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                                        , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                                        , String.Empty, "");
@@ -497,7 +497,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                 {
                     Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, "No existen parámetros para realizar la consulta", Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                    mensaje = new MensajesRetornar(-1
+                    mensaje = new MensajesRetornar((int)Transacciones.ErrorTransaccion
                                                    , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion)
                                                    , null
                                                    , $"No existen parámetros para realizar la consulta, por favor verifique.", "");
@@ -509,7 +509,7 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                mensaje = new MensajesRetornar(-1
+                mensaje = new MensajesRetornar((int)Transacciones.ErrorTransaccion
                                                , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion)
                                                , null
                                                , $"Error en la transacción: {Utilidades.LimpiaMensajeError(exObj.Message)}, por favor verifique.", "");
@@ -565,7 +565,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                             }
                         }
 
-                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? 1 : listaDataCensoCamasUCI.Count,
+                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count,
                                                        listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio),
                                                        listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null,
                                                        String.Empty, "");
@@ -576,7 +576,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                     Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, "No existen parámetros para realizar la consulta", Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
                     Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, "No existen parámetros para realizar la consulta", Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                    mensaje = new MensajesRetornar(-1
+                    mensaje = new MensajesRetornar((int)Transacciones.ErrorTransaccion
                                                    , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion)
                                                    , null
                                                    , $"No existen parámetros para realizar la consulta, por favor verifique.", "");
@@ -588,7 +588,7 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(paramConsulta, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                mensaje = new MensajesRetornar(-1
+                mensaje = new MensajesRetornar((int)Transacciones.ErrorTransaccion
                                                , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion)
                                                , null
                                                , $"Error en la transacción: {Utilidades.LimpiaMensajeError(exObj.Message)}, por favor verifique.", "");
@@ -647,7 +647,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                     }
                 }
 
-                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? 1 : listaDataCensoCamasUCI.Count
+                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
                                            , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                            , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                            , String.Empty, "");
@@ -656,7 +656,7 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(listaDataCensoCamasUCI, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                return new MensajesRetornar(-1
+                return new MensajesRetornar((int)Transacciones.ErrorTransaccion
                          , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion) + " => " + Utilidades.LimpiaMensajeError(exObj.Message)
                          , Utilidades.LimpiaMensajeError(exObj.Message)
                          , String.Empty, "");
@@ -713,7 +713,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                     }
                 }
 
-                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? 1 : listaDataCensoCamasUCI.Count
+                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
                                          , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                          , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                          , String.Empty, "");
@@ -722,7 +722,7 @@ namespace DRABETRO.PorcOcupacion.Rn
             {
                 Utilidades.sqlInzSMSInsErrorBitacora(ref this._DB, MethodBase.GetCurrentMethod().Name, exObj.Message, Newtonsoft.Json.JsonConvert.SerializeObject(listaDataCensoCamasUCI, Newtonsoft.Json.Formatting.None), this.codApp);
 
-                return new MensajesRetornar(-1
+                return new MensajesRetornar((int)Transacciones.ErrorTransaccion
                          , Utilidades.GetDescriptionFromEnumValue(Transacciones.ErrorTransaccion) + " => " + Utilidades.LimpiaMensajeError(exObj.Message)
                          , Utilidades.LimpiaMensajeError(exObj.Message)
                          , String.Empty, "");
