@@ -98,12 +98,12 @@ namespace DRABETRO.PorcOcupacion.Comunes
 
             try
             {
-                Func<char, byte> getValsacii = (Caracter) => Convert.ToByte(Caracter);
+                Func<char, byte> getValAscii = (Caracter) => Convert.ToByte(Caracter);
 
                 for (short iCont = 0; iCont <= strCadena.Length - 1; iCont++)
                 {
                     /// Comparación para determinar si únicamente son números.
-                    byte x = getValsacii(Convert.ToChar(strCadena.Substring(iCont, 1)));
+                    byte x = getValAscii(Convert.ToChar(strCadena.Substring(iCont, 1)));
 
                     if (x >= 48 && x <= 57)
                     {
