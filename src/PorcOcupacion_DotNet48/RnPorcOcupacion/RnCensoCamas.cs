@@ -487,7 +487,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                             }
                         }
 
-                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
+                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : (int)Transacciones.Vacio
                                                        , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                                        , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                                        , String.Empty, "");
@@ -565,7 +565,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                             }
                         }
 
-                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count,
+                        mensaje = new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : (int)Transacciones.Vacio,
                                                        listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio),
                                                        listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null,
                                                        String.Empty, "");
@@ -647,7 +647,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                     }
                 }
 
-                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
+                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : (int)Transacciones.Vacio
                                            , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                            , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                            , String.Empty, "");
@@ -713,7 +713,7 @@ namespace DRABETRO.PorcOcupacion.Rn
                     }
                 }
 
-                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : listaDataCensoCamasUCI.Count
+                return new MensajesRetornar(listaDataCensoCamasUCI.Count > 0 ? (int)Transacciones.ConsExitosa : (int)Transacciones.Vacio
                                          , listaDataCensoCamasUCI.Count > 0 ? Utilidades.GetDescriptionFromEnumValue(Transacciones.ConsExitosa) : Utilidades.GetDescriptionFromEnumValue(Transacciones.Vacio)
                                          , listaDataCensoCamasUCI.Count > 0 ? listaDataCensoCamasUCI : null
                                          , String.Empty, "");
